@@ -29,8 +29,6 @@ namespace IxteNor.Tests
                 key.SetValue(ValueName, Dir);
             }
             RegistryUtils.ensureAppDataFolder();
-            TelemetryUtils.ensureTelemetrySetup();
-            newLogger();
         }
 
         public void Dispose()
