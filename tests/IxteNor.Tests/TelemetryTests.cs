@@ -43,7 +43,8 @@ namespace IxteNor.Tests
             string expected = "UID=" + TelemetryUtils.getCurrentUserId() + ",PID=Trend,VER="
                 + typeof(SpoolerUtils).Assembly.GetName().Version + ",SRC=TEST,MSGTYPE=TrendAnalysis";
             Assert.Equal(expected, SpoolerUtils.GetMsgRequiredParts("Trend", "TrendAnalysis", "TEST"));
-            Assert.DoesNotContain("Trend,", File.ReadAllText(Path.Combine(AppDataFixture.Dir, ".config", "projects.dat")));
+            string projectsFile = Path.Combine(AppDataFixture.Dir, ".config", "projects.dat");
+            Assert.DoesNotContain("Trend,", File.Exists(projectsFile) ? File.ReadAllText(projectsFile) : "");
         }
     }
 }
