@@ -81,16 +81,17 @@ namespace IxteNor
                 string appDataDir = RegistryReader.getWellarexAppDataDir();
                 if (appDataDir != null)
                 {
-                    StreamReader configReader = File.OpenText(Path.Combine(appDataDir, CONFIG_FILE));
-                    while (!configReader.EndOfStream)
+                    using (StreamReader configReader = File.OpenText(Path.Combine(appDataDir, CONFIG_FILE)))
                     {
-                        // A line with more than one '=' splits into more than two parts and is
-                        // skipped.
-                        string[] keyVal = configReader.ReadLine().Split('=');
-                        if (keyVal.Length == 2 && keyVal[0].Trim().Equals(LOG_FOLDER_STR))
-                            return keyVal[1].Trim();
+                        while (!configReader.EndOfStream)
+                        {
+                            // A line with more than one '=' splits into more than two parts and is
+                            // skipped.
+                            string[] keyVal = configReader.ReadLine().Split('=');
+                            if (keyVal.Length == 2 && keyVal[0].Trim().Equals(LOG_FOLDER_STR))
+                                return keyVal[1].Trim();
+                        }
                     }
-                    configReader.Close();
                     return defaultLogPath;
                 }
                 else
@@ -121,10 +122,10 @@ namespace IxteNor
             {
                 // Opens and closes the file on every call so nothing stays locked between writes.
                 // Any failure drops the message silently.
-                writer = File.AppendText(Path.Combine(logFolderPath, logFileName));
-
-                writer.WriteLine(DateTime.Now.ToString() + " - " + logText + "\r\n");
-                writer.Close();
+                using (writer = File.AppendText(Path.Combine(logFolderPath, logFileName)))
+                {
+                    writer.WriteLine(DateTime.Now.ToString() + " - " + logText + "\r\n");
+                }
             }
             catch (UnauthorizedAccessException)
             {

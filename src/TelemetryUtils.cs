@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Text.RegularExpressions;
 
 namespace IxteNor
 {
@@ -79,8 +80,8 @@ namespace IxteNor
                 }
                 else
                 {
-                    // If the append fails, an empty id is returned. Nothing is stored, so the next
-                    // call tries again.
+                    // If the append fails, the new id is still returned but not stored, so the
+                    // next call tries again with another.
                     return writeNewProjId(prjsFilePath, solutionName);
                 }
             }
@@ -98,9 +99,9 @@ namespace IxteNor
                 string[] allLines = File.ReadAllLines(filePath);
                 foreach (string line in allLines)
                 {
-                    // A solution path containing a comma splits into more than two parts, never
-                    // matches, and gets a new id on every call.
-                    var prjIdAndName = line.Split(',');
+                    // Splits at the last comma only, since a solution path may contain commas but
+                    // an id never does.
+                    var prjIdAndName = Regex.Split(line, ",(?=[^,]*$)");
                     if (prjIdAndName.Length == 2)
                     {
                         // Keeps the first id for a duplicate path.
@@ -117,15 +118,15 @@ namespace IxteNor
 
         private static string writeNewProjId(string prjsFilePath, string solutionName)
         {
-            string prjId = "";
+            // The "P" prefix plus a GUID gives ids such as "P3f2a...".
+            string prjId = "P" + Guid.NewGuid().ToString();
             try
             {
-                System.IO.StreamWriter writer = File.AppendText(prjsFilePath);
-                // The "P" prefix plus a GUID gives ids such as "P3f2a...".
-                prjId = "P" + Guid.NewGuid().ToString();
-                string logText = solutionName + "," + prjId;
-                writer.WriteLine(logText);
-                writer.Close();
+                using (System.IO.StreamWriter writer = File.AppendText(prjsFilePath))
+                {
+                    string logText = solutionName + "," + prjId;
+                    writer.WriteLine(logText);
+                }
             }
             catch (Exception)
             {
