@@ -142,16 +142,16 @@ namespace IxteNor
         public void log(string logText, LogMsgType msgType, string solutionPath, TelemetrySource source)
         {
             log(logText);
-            string anonymisedText = annomyzeText(logText);
+            string anonymisedText = anonymiseText(logText);
             SpoolerUtils.sendMessage(SpoolerUtils.GetMsgRequiredParts(solutionPath, msgType.ToString(), source.ToString()) + ",MSG=" + anonymisedText);
         }
 
-        private string annomyzeText(string logText)
+        private string anonymiseText(string logText)
         {
             // Masks Windows paths such as "C:\dir\file.txt" before they leave the machine. Paths
             // whose segments contain spaces or dashes are only masked up to that character.
-            Regex ex = new Regex(@"\w:(\\[\w\d\.]+)+", RegexOptions.IgnoreCase);
-            return ex.Replace(logText, "<some file>");
+            Regex pathRegex = new Regex(@"\w:(\\[\w\d\.]+)+", RegexOptions.IgnoreCase);
+            return pathRegex.Replace(logText, "<some file>");
         }
 
         public void logAll(string logText)

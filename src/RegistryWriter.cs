@@ -45,10 +45,10 @@ namespace IxteNor
         /// </summary>
         public static string getAssemblyFolderLocation()
         {
-            string codeBase = System.Reflection.Assembly.GetExecutingAssembly().Location;
-            if (codeBase.Length > 0)
+            string assemblyLocation = System.Reflection.Assembly.GetExecutingAssembly().Location;
+            if (assemblyLocation.Length > 0)
             {
-                return Path.GetDirectoryName(codeBase);
+                return Path.GetDirectoryName(assemblyLocation);
             }
             return "";
         }

@@ -101,12 +101,12 @@ namespace IxteNor
                 {
                     // Splits at the last comma only, since a solution path may contain commas but
                     // an id never does.
-                    var prjIdAndName = Regex.Split(line, ",(?=[^,]*$)");
-                    if (prjIdAndName.Length == 2)
+                    var nameAndId = Regex.Split(line, ",(?=[^,]*$)");
+                    if (nameAndId.Length == 2)
                     {
                         // Keeps the first id for a duplicate path.
-                        if (!nameIdMap.ContainsKey(prjIdAndName[0]))
-                            nameIdMap.Add(prjIdAndName[0], prjIdAndName[1]);
+                        if (!nameIdMap.ContainsKey(nameAndId[0]))
+                            nameIdMap.Add(nameAndId[0], nameAndId[1]);
                     }
                 }
             }
@@ -173,12 +173,12 @@ namespace IxteNor
             string userId = "";
             string cfgPath = Path.Combine(appDataDirPath, CONFIG);
             ensureFolderExists(cfgPath);
-            string userIdFilPath = Path.Combine(cfgPath, USER_ID_FILE);
-            if (File.Exists(userIdFilPath))
+            string userIdFilePath = Path.Combine(cfgPath, USER_ID_FILE);
+            if (File.Exists(userIdFilePath))
             {
                 try
                 {
-                    userId = File.ReadAllText(userIdFilPath);
+                    userId = File.ReadAllText(userIdFilePath);
                 }
                 catch (Exception) { }
                 if (String.IsNullOrEmpty(userId))
@@ -186,7 +186,7 @@ namespace IxteNor
                     userId = Guid.NewGuid().ToString();
                     try
                     {
-                        File.WriteAllText(userIdFilPath, userId);
+                        File.WriteAllText(userIdFilePath, userId);
                     }
                     catch (Exception) { }
                 }
@@ -196,7 +196,7 @@ namespace IxteNor
                 userId = Guid.NewGuid().ToString();
                 try
                 {
-                    File.WriteAllText(userIdFilPath, userId);
+                    File.WriteAllText(userIdFilePath, userId);
                 }
                 catch (Exception) { }
             }
