@@ -63,10 +63,9 @@ namespace IxteNor
                 }
             }
             logFolderPath = folderPath;
-            DateTime time = DateTime.Now;
             // The name has minute resolution, for example 5Mar2024 14:07 gives
             // "log_5Mar20241407.txt".
-            logFileName = "log_" + time.ToString("dMMMyyyyHHmm") + ".txt";
+            logFileName = "log_" + DateTime.Now.ToString("dMMMyyyyHHmm") + ".txt";
         }
 
         /// <summary>

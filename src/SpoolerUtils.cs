@@ -40,9 +40,8 @@ namespace IxteNor
 
         private static void writeMsgInFile(string text, string filename)
         {
-            DateTime time = DateTime.Now;
             // Prepends a minute-resolution timestamp, for example "time=5Mar20241407,UID=...".
-            text = "time=" + time.ToString("dMMMyyyyHHmm") + "," + text;
+            text = "time=" + DateTime.Now.ToString("dMMMyyyyHHmm") + "," + text;
             try
             {
                 System.IO.File.WriteAllText(filename, text);

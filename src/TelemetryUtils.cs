@@ -124,8 +124,7 @@ namespace IxteNor
             {
                 using (System.IO.StreamWriter writer = File.AppendText(prjsFilePath))
                 {
-                    string logText = solutionName + "," + prjId;
-                    writer.WriteLine(logText);
+                    writer.WriteLine(solutionName + "," + prjId);
                 }
             }
             catch (Exception)
